@@ -98,8 +98,8 @@ public class RecordSeekBar : MonoBehaviour
             // Seconds is the 0-59 part of the elapsed time and the second field shows hundredths,
             // so 2.345 s reads "02:34".
             recordTimeText.text = string.Format("{0:00}:{1:00}", timeSpan.Seconds, timeSpan.Milliseconds/10);
-            // The bar width grows 0.1 per elapsed second, e.g. 1000 ms gives 0.1 and 10 s gives 1.
-            seekPos = (float)stopwatch.ElapsedMilliseconds / 10000;
+            // The bar width is the elapsed share of the limit, e.g. 1000 ms of 5000 gives 0.2.
+            seekPos = (float)stopwatch.ElapsedMilliseconds / miliSec;
             localScale.x = seekPos;
             seekbar.localScale = localScale;
             yield return frameWait;

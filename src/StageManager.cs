@@ -114,6 +114,7 @@ public class StageManager : MonoBehaviour
 
 		//Async level Load
 		curOperator = SceneManager.LoadSceneAsync(targetStage.sceneName);
+		curOperator.allowSceneActivation = false;
 	}
 
 	public void AllowLoadedSceneActivation()

@@ -39,9 +39,8 @@ public class Tutorial : MonoBehaviour
 
 
     /// <summary>
-    /// Step indices: 0 look ahead, 1 and 3 draw, 2 and 4 move, 5 turn around. The draw steps use
-    /// curIdx 1 and 3, so the curIdx == 0 branch in Update never runs and both draw steps wait
-    /// minHeartDrawTime.
+    /// Step indices: 0 look ahead, 1 and 3 draw, 2 and 4 move, 5 turn around. The first draw step
+    /// (the circle) waits minCircleDrawTime, the second (the heart) minHeartDrawTime.
     /// </summary>
     int[] drawIdx = new int[] { 1, 3 };
     int[] goForwardIdx = new int[] { 2, 4 };
@@ -120,7 +119,7 @@ public class Tutorial : MonoBehaviour
                 break;
             //그리게 함 : 원, 하트    
             case TutorialType.Drawing:
-                if (curIdx == 0) CheckDraw(minCircleDrawTime);
+                if (curIdx == drawIdx[0]) CheckDraw(minCircleDrawTime);
                 else CheckDraw(minHeartDrawTime);
                 break;
             //움직이게 함
