@@ -44,6 +44,7 @@ namespace NatCorderU.Core
     {
         private static Configuration configuration;
         private static Action<string> videoCallback;
+        private static AudioSource audioSource;
         private static bool hasAudio;
         private static int frames;
 
@@ -51,12 +52,12 @@ namespace NatCorderU.Core
 
         public static void StartRecording(Camera camera, Configuration config, Action<string> videoCallback, IAudioSource audioSource = null)
         {
-            Start(config, videoCallback, audioSource != null);
+            Start(config, videoCallback, null, audioSource != null);
         }
 
         public static void StartRecording(Camera camera, Configuration config, Action<string> videoCallback, AudioSource audioSource, bool sendToDevice = false)
         {
-            Start(config, videoCallback, audioSource != null);
+            Start(config, videoCallback, audioSource, false);
         }
 
         public static void StopRecording()
@@ -82,10 +83,12 @@ namespace NatCorderU.Core
 
             Action<string> callback = videoCallback;
             videoCallback = null;
+            audioSource = null;
             if (callback != null) Engine.Post(() => callback(path));
         }
 
-        private static void Start(Configuration config, Action<string> callback, bool audio)
+        // Audio comes from an IAudioSource, or from an AudioSource while it plays.
+        private static void Start(Configuration config, Action<string> callback, AudioSource source, bool audio)
         {
             if (IsRecording)
             {
@@ -94,6 +97,7 @@ namespace NatCorderU.Core
             }
             configuration = config;
             videoCallback = callback;
+            audioSource = source;
             hasAudio = audio;
             frames = 0;
             IsRecording = true;
@@ -103,6 +107,7 @@ namespace NatCorderU.Core
         private static void CountFrame()
         {
             frames++;
+            if (audioSource != null && audioSource.isPlaying) hasAudio = true;
         }
     }
 }
