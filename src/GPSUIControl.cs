@@ -153,8 +153,8 @@ public class GPSUIControl : UIControl
 
 		Utils.OnPenAnimationStart += () => 
 		{
-			// The pen handlers only act once the close event has fired.
-			if(!Utils.isGPSTargetCloseEventCalled) return;
+			// The pen handlers stop acting once the close event has fired.
+			if(Utils.isGPSTargetCloseEventCalled) return;
 			if(penAnimationPanel) penAnimationPanel.SetActive(true);
 			if(recordPanel) recordPanel.SetActive(false);
 			if(tutorialButton) tutorialButton.SetActive(false);
@@ -164,7 +164,7 @@ public class GPSUIControl : UIControl
 
 		Utils.OnPenAnimationEnd += () => 
 		{
-			if(!Utils.isGPSTargetCloseEventCalled) return;
+			if(Utils.isGPSTargetCloseEventCalled) return;
 			if(penAnimationPanel) penAnimationPanel.SetActive(false);
 			if(recordPanel) recordPanel.SetActive(true);
 			if(tutorialButton) tutorialButton.SetActive(true);
