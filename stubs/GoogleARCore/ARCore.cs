@@ -1,6 +1,7 @@
 // Stand-in for the ARCore SDK's session status and Android permission API (GoogleARCore), written for this project.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace GoogleARCore
@@ -100,8 +101,20 @@ namespace GoogleARCore
         }
 
         private static readonly object sync = new object();
-        private static readonly HashSet<string> granted = new HashSet<string>();
+        private static HashSet<string> granted;
         private static readonly Queue<Dialog> dialogs = new Queue<Dialog>();
+
+        // The phone keeps what was allowed between launches: permissions.txt in persistentDataPath.
+        private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "permissions.txt"); } }
+
+        private static HashSet<string> Granted
+        {
+            get
+            {
+                if (granted == null) granted = File.Exists(FilePath) ? new HashSet<string>(File.ReadAllLines(FilePath)) : new HashSet<string>();
+                return granted;
+            }
+        }
 
         /// <summary>True while the permission dialog is on screen.</summary>
         public static bool IsDialogOpen
@@ -117,7 +130,7 @@ namespace GoogleARCore
 
         public static bool IsPermissionGranted(string permissionName)
         {
-            lock (sync) return granted.Contains(permissionName);
+            lock (sync) return Granted.Contains(permissionName);
         }
 
         public static AsyncTask<AndroidPermissionsRequestResult> RequestPermission(string permissionName)
@@ -127,7 +140,7 @@ namespace GoogleARCore
             lock (sync)
             {
                 // An allowed permission shows no dialog; the answer still comes back later.
-                if (granted.Contains(permissionName))
+                if (Granted.Contains(permissionName))
                 {
                     Engine.Post(() => task.Complete(new AndroidPermissionsRequestResult(new[] { permissionName }, new[] { true })));
                     return task;
@@ -149,8 +162,9 @@ namespace GoogleARCore
             {
                 if (dialogs.Count == 0) return false;
                 dialog = dialogs.Dequeue();
-                if (allow) granted.Add(dialog.permission);
-                else granted.Remove(dialog.permission);
+                if (allow) Granted.Add(dialog.permission);
+                else Granted.Remove(dialog.permission);
+                File.WriteAllLines(FilePath, Granted);
                 if (dialogs.Count > 0) ShowDialog(dialogs.Peek().permission);
             }
             var result = new AndroidPermissionsRequestResult(new[] { dialog.permission }, new[] { allow });
