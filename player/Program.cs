@@ -136,7 +136,12 @@ static class Program
                         parts.Append(" image " + (i.sprite ? i.sprite.name : "none"));
                         if (i.color != Color.white) parts.Append(" color " + i.color);
                         break;
-                    case RawImage r when r.enabled: parts.Append(" raw " + (r.texture ? r.texture.name : "none")); break;
+                    case RawImage r when r.enabled:
+                        parts.Append(" raw " + (r.texture ? r.texture.name : "none"));
+                        if (go.GetComponent<AspectRatioFitter>() is AspectRatioFitter fit) parts.Append(" aspect " + fit.aspectRatio.ToString("0.00", CultureInfo.InvariantCulture));
+                        if (r.rectTransform.localScale.y < 0) parts.Append(" flipped");
+                        if (r.rectTransform.localEulerAngles != Vector3.zero) parts.Append(" rotation " + r.rectTransform.eulerAngles.z.ToString("0", CultureInfo.InvariantCulture));
+                        break;
                     case SpriteRenderer s when s.enabled: parts.Append(" sprite " + (s.sprite ? s.sprite.name : "none") + " at " + s.transform.position + " scale " + s.transform.localScale); break;
                     case LineRenderer l:
                         parts.Append(" line " + l.positionCount + " points color " + l.material?.color);
