@@ -70,11 +70,12 @@ public class StartupTests
         string data = PlayerRun.NewDataPath();
         PlayerRun.Run(ToGPS + "click TutorialCloseButton\nclick MoveToARSceneButton\nwait 0.3\n", data);
 
-        string output = PlayerRun.Run(Phone + "wait 2.6\nshow\nkey Escape\nshow\n", data);
+        string output = PlayerRun.Run(Phone + "wait 2.6\nshow\nwait 5\nshow\nkey Escape\nshow\n", data);
         Assert.Contains("wasClosed? 1", output);
         Assert.DoesNotContain("Request android", output);
         Assert.DoesNotContain("Scene Load: GPS", output);
-        Assert.Single(Regex.Matches(output, "== scene ARDrawing =="));
+        Assert.Equal(2, Regex.Matches(output, "== scene ARDrawing ==").Count);
+        Assert.Matches(@"FadeCanvas: alpha [\d.]+ canvas hidden", output.Substring(output.LastIndexOf("== scene")));
         var fade = Regex.Match(output, @"FadeCanvas: alpha ([\d.]+) canvas image");
         Assert.True(fade.Success, "the fade canvas is not showing");
         Assert.InRange(double.Parse(fade.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 0.05, 0.95);

@@ -665,6 +665,7 @@ namespace UnityEngine
     {
         internal bool done;
         internal string sceneName;
+        internal float readyAt;
         public bool allowSceneActivation = true;
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : 0.9f; } }
@@ -775,7 +776,8 @@ namespace UnityEngine
 
         internal static AsyncOperation QueueLoad(string name)
         {
-            var op = new AsyncOperation { sceneName = name };
+            // A scene takes a moment to load before it can be activated, as on the phone.
+            var op = new AsyncOperation { sceneName = name, readyAt = Time.time + 0.5f };
             loads.Add(op);
             return op;
         }
@@ -827,7 +829,7 @@ namespace UnityEngine
 
             while (posted.TryDequeue(out var a)) a();
 
-            if (loads.Count > 0 && loads[0].allowSceneActivation)
+            if (loads.Count > 0 && loads[0].allowSceneActivation && Time.time >= loads[0].readyAt)
             {
                 var op = loads[0];
                 loads.RemoveAt(0);
