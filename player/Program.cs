@@ -150,6 +150,8 @@ static class Program
             }
             if (go.GetComponent<RectTransform>() is RectTransform rt && go.GetComponent<Image>() is Image img && img.enabled && rt.localEulerAngles != Vector3.zero)
                 parts.Append(" rotation " + rt.eulerAngles.z.ToString("0", CultureInfo.InvariantCulture));
+            if (go.GetComponent<Image>() is Image bar && bar.enabled && go.transform.localScale != Vector3.one)
+                parts.Append(" scale x " + go.transform.localScale.x.ToString("0.00", CultureInfo.InvariantCulture));
             if (parts.Length > 0) Console.WriteLine(go.name + ":" + parts);
         }
         foreach (var s in GUILayout.Shown) Console.WriteLine("gui " + s);
