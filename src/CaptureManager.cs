@@ -62,6 +62,7 @@ public class CaptureManager : MonoBehaviour
 		{
 			StopCoroutine(captureRoutine);
 			captureRoutine = null;
+			Utils.OnEndScreenCapture();
 		} else
 		{
 			captureRoutine = StartCoroutine(LateInvokeScreenCapture(flashDuration));
