@@ -54,7 +54,7 @@ public static class PlayerRun
     }
 
     // The permission dialogs of a first launch, all allowed.
-    public const string AllowAll = "wait 1.2\npermission allow\nwait 0.2\npermission allow\nwait 0.2\npermission allow\nwait 0.2\npermission allow\n";
+    public const string AllowAll = "wait 1.6\npermission allow\nwait 0.2\npermission allow\nwait 0.2\npermission allow\nwait 0.2\npermission allow\n";
 
     // A first launch in Paris, about 800 m from the Eiffel Tower, into the GPS scene.
     public const string ToGPS = "locale en US\nnetwork on\nlocation on\ngps 48.8650 2.3000\n" + AllowAll + "wait 6\n";
