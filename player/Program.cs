@@ -58,6 +58,7 @@ static class Program
             case "gps": Phone.latitude = double.Parse(w[1], CultureInfo.InvariantCulture); Phone.longitude = double.Parse(w[2], CultureInfo.InvariantCulture); return Setup();
             case "gyro": Phone.attitude = new Quaternion(F(w[1]), F(w[2]), F(w[3]), F(w[4])); return Setup();
             case "wait":
+                Start(); // the app runs SECONDS from its start, not from before its first scene is built
                 double until = clock.Elapsed.TotalSeconds + double.Parse(w[1], CultureInfo.InvariantCulture);
                 do Frame(); while (clock.Elapsed.TotalSeconds < until && !Engine.QuitRequested);
                 return true;
