@@ -103,6 +103,7 @@ public class ARDrawing : MonoBehaviour
 			Vector3 point = arcamera.ScreenToWorldPoint(tmpInputVector);
 
 			biquadFilter = new BiquadFilter(smoothing, 3);
+			lastPoint = Vector3.zero;
 
 			lastStroke = Instantiate(strokePrefab);
 			lastStroke.transform.SetParent(strokes.transform, false);
