@@ -341,7 +341,7 @@ static class Scenes
         menu.AddComponent<Image>().sprite = Art("color_menu");
         var colors = menu.AddComponent<ColorButtonControl>();
         colors.drawer = drawing;
-        colors.clickZone = (RectTransform)UI("ColorMenuZone", drawingPanel.transform, 100, 800, 200, 1000).transform;
+        colors.clickZone = (RectTransform)UI("ColorMenuZone", drawingPanel.transform, 100, 264, 200, 528).transform;
         colors.targetColorImage = Img("ColorMenuColor", menu.transform, 100, 400, "color_dot");
         colors.backImage = Img("ColorMenuBack", menu.transform, 100, 400, "color_back");
         var palette = new (string name, Color color)[] { ("White", Color.white), ("Red", Color.red), ("Blue", Color.blue), ("Yellow", Color.yellow) };
