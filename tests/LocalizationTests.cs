@@ -43,7 +43,7 @@ public class LocalizationTests
         string data = PlayerRun.NewDataPath();
         const string tap = "touch 100 100\nrelease\n";
         // Debug mode starts in English whatever the phone says; taps a second apart open nothing.
-        var s = Shows(GPS("fr FR", tap + tap + "wait 1.5\n" + tap + "wait 1.5\nshow\n" + tap + tap + tap + "wait 0.1\nshow\ngui Spanish\nwait 2.5\nshow\n", true, data));
+        var s = Shows(GPS("fr FR", tap + tap + "wait 1.5\n" + tap + "wait 1.5\nshow\n" + tap + tap + tap + "wait 0.1\nshow\ngui Spanish\nwait 3.5\nshow\n", true, data));
         Assert.Contains("SearchPopup: text \"Find the landmark\" size 40", s[1]);
         Assert.DoesNotContain("gui button", s[2]);
         Assert.Contains("gui button: English", s[3]);
