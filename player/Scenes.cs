@@ -54,9 +54,7 @@ static class Scenes
 
     static Sprite Art(string name, int w = 100, int h = 100)
     {
-        var sprite = Sprite.Create(new Texture2D(w, h), new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
-        sprite.name = name;
-        return sprite;
+        return Sprite.Blank(name, w, h);
     }
 
     static Image Img(string name, Transform parent, float x, float y, string art = null, bool active = true)

@@ -122,12 +122,6 @@ namespace GoogleARCore
             get { lock (sync) return dialogs.Count > 0; }
         }
 
-        /// <summary>The permission the open dialog asks for, or null.</summary>
-        public static string DialogPermission
-        {
-            get { lock (sync) return dialogs.Count > 0 ? dialogs.Peek().permission : null; }
-        }
-
         public static bool IsPermissionGranted(string permissionName)
         {
             lock (sync) return Granted.Contains(permissionName);

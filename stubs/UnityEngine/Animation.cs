@@ -53,7 +53,6 @@ namespace UnityEngine
         public float length { get; }
         /// Play time over length; past 1 while the state keeps playing.
         public float normalizedTime { get; }
-        public int shortNameHash => stateName == null ? 0 : Animator.StringToHash(stateName);
 
         public bool IsName(string name) => stateName != null && (name == stateName || name == "Base Layer." + stateName);
     }
@@ -150,8 +149,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
         public void SetBool(int id, bool value) => bools[id] = value;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => bools.TryGetValue(id, out bool value) && value;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {

@@ -232,11 +232,6 @@ namespace UnityEngine
             }
         }
 
-        public static GameObject Find(string name)
-        {
-            return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
         internal void MoveToScene(SceneData target)
         {
             foreach (var g in Subtree())
@@ -419,8 +414,6 @@ namespace UnityEngine
         }
 
         public void CancelInvoke() { invokes.Clear(); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -433,8 +426,6 @@ namespace UnityEngine
 
         public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         internal void CopyPose(Transform other)
@@ -513,7 +504,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public Transform Find(string n) { return children.FirstOrDefault(c => c.name == n); }
     }
@@ -539,7 +529,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -580,8 +569,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static int frameCount { get { return Engine.frameCount; } }
-        public static float realtimeSinceStartup { get { return Engine.time; } }
     }
 
     public class YieldInstruction { }
@@ -901,11 +888,6 @@ namespace UnityEngine.SceneManagement
         internal SceneData data;
         internal Scene(SceneData data) { this.data = data; }
         public string name { get { return data?.name; } }
-        public bool isLoaded { get { return data != null && data.loaded; } }
-        public GameObject[] GetRootGameObjects()
-        {
-            return data == null ? new GameObject[0] : data.objects.Where(g => g.transform.parent == null).ToArray();
-        }
     }
 
     public static class SceneManager
@@ -932,7 +914,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
         public void Invoke() { foreach (var l in listeners.ToList()) l(); }
     }
