@@ -23,10 +23,11 @@ public class StartupTests
     [Fact]
     public void FirstLaunchAsksEachPermissionThenChecksAndOpensTheGPSScene()
     {
-        string output = PlayerRun.Run(ToGPS + "show\n");
+        string output = PlayerRun.Run(ToGPS + "show\nclick TutorialCloseButton\nwait 2.5\nshow\n");
         InOrder(output, "Request android.permission.CAMERA", "Request android.permission.ACCESS_FINE_LOCATION",
             "Request android.permission.RECORD_AUDIO", "Request android.permission.WRITE_EXTERNAL_STORAGE",
-            "PermissionCheck is end", "StartLocation", "GPS Target Selected", "Load Async", "== scene GPS ==");
+            "PermissionCheck is end", "StartLocation", "GPS Target Selected", "Load Async", "== scene GPS ==",
+            "DistanceText: text \"837m\"");
         Assert.DoesNotContain("PopupTitle", output);
     }
 
