@@ -504,8 +504,6 @@ namespace UnityEngine
         }
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public Transform Find(string n) { return children.FirstOrDefault(c => c.name == n); }
     }
 
     public class RectTransform : Transform
