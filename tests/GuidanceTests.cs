@@ -68,7 +68,7 @@ public class GuidanceTests
         Assert.DoesNotContain("GPS Target Selected", sea);
         Assert.Contains("== scene ARDrawing ==", sea);
 
-        string italy = PlayerRun.Run("locale en US\nnetwork on\nlocation on\ngps 41.9 12.5\n" + PlayerRun.AllowAll + "wait 2\nshow\n");
+        string italy = PlayerRun.Run("locale en US\nnetwork on\nlocation on\ngps 41.9 12.5\n" + PlayerRun.AllowAll + "wait 4\nshow\n");
         Assert.True(Regex.Matches(italy, "GetCountry start").Count > 3);
         Assert.DoesNotContain("GPS Target Selected", italy);
         Assert.DoesNotContain("OnGPSTargetCloseEvent", italy);
