@@ -91,6 +91,8 @@ static class Program
     {
         if (started) return;
         started = true;
+        // The app runs in the culture of the phone's locale, as on the phone.
+        CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = new CultureInfo(Phone.language + "-" + Phone.country);
         Engine.Start("Splash");
     }
 
