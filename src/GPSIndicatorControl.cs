@@ -119,7 +119,7 @@ public class GPSIndicatorControl : MonoBehaviour
         indicatorStateHash = Animator.StringToHash(indicatorStateName);
         indicatorStateBoolHash = Animator.StringToHash(indicatorBoolName);
         // Subscribes in Awake; GPSDestroyMethods removes only the record and capture handlers, not
-        // the others added here.
+        // the others added here. OnDestroy removes them all.
         AddToUtilDelegate();
 
         gpsManager = FindObjectOfType<GPSManager>();    
@@ -421,7 +421,7 @@ public class GPSIndicatorControl : MonoBehaviour
 
              DebugString = "각도 안";
 
-            if(isAnimationLoop && !wasAnimationPlayedOnce)
+            if(isAnimationLoop && !wasAnimationPlayedOnce && penAnimationController)
             {
                 DebugString += "애니메이션 재생";
                 indicatorParent.SetActive(false);
@@ -475,14 +475,14 @@ public class GPSIndicatorControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Stores 0, which is not -1, so the next Start still treats the animation as allowed.
+    /// Stores -1, which the next Start reads as the animation being turned off.
     /// </summary>
     public void SetAnimationNeverPlay()
     {
         isAnimationLoop = false;
         if(penAnimationController)
         {
-            Utils.SetPlayerPrefs(penAnimationController.AnimationAllowedPrefKey, 0);
+            Utils.SetPlayerPrefs(penAnimationController.AnimationAllowedPrefKey, -1);
         }
         
     }
@@ -560,6 +560,15 @@ public class GPSIndicatorControl : MonoBehaviour
         Utils.OnStopRecord -= OnStopRecord;
         Utils.OnStartScreenCapture -= OnStartCapture;
         Utils.OnEndScreenCapture -= OnStopCapture;
+    }
+
+    void OnDestroy()
+    {
+        DeleteMethodFromUtilsDelegate();
+        Utils.OnPenAnimationStart -= PenAnimationStartMethods;
+        Utils.OnPenAnimationEnd -= PenAnimationEndMethods;
+        Utils.OnPenAnimationExit -= PenAnimationExitMethods;
+        Utils.OnGPSTargetCloseEvent -= GPSDestroyMethods;
     }
 
     void OnGUI()

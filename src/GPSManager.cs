@@ -227,7 +227,7 @@ public class GPSManager : MonoBehaviour
             return;
         } 
         
-        string path = "https://maps.googleapis.com/maps/api/geocode/json?latlng=" + latitude + "," + longitude + "&language=en&key=%20YOUR_GOOGLE_MAPS_API_KEY";
+        string path = "https://maps.googleapis.com/maps/api/geocode/json?latlng=" + latitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "&language=en&key=%20YOUR_GOOGLE_MAPS_API_KEY";
         countryFindRoutine = StartCoroutine(GetCountry(path));
         Debug.Log("GetCountry start");
     }
@@ -340,8 +340,8 @@ public class GPSManager : MonoBehaviour
         int maxWait = 20;
 
 
-        // Waits up to about 20 s for initialization; after the timeout it carries on with whatever
-        // lastData holds.
+        // Waits up to about 20 s for initialization; if the service then isn't running (it failed
+        // or timed out), it starts over and waits for location again.
         while(Input.location.status == LocationServiceStatus.Initializing && maxWait > 0)
         {
             yield return new WaitForSeconds(1);
@@ -351,6 +351,12 @@ public class GPSManager : MonoBehaviour
             {
                 Debug.Log("Timed out");
             }
+        }
+
+        if(Input.location.status != LocationServiceStatus.Running)
+        {
+            GPSRoutine = StartCoroutine(StartLocationService());
+            yield break;
         }
         
         Input.location.Start(5, 5);
@@ -444,8 +450,8 @@ public class GPSManager : MonoBehaviour
 
                             countryFindRoutine = null;
 
-                            // Only these four codes map to a country. Any other code leaves
-                            // curCountry unchanged, so SetCountryTarget may start another lookup.
+                            // Only these four codes map to a country. Any other code has no
+                            // landmark, so tracking stops as for a country without targets.
                             if(short_name == "FR")
                             {
                                 curCountry = CountryType.France;
@@ -461,6 +467,10 @@ public class GPSManager : MonoBehaviour
                             else if(short_name == "KR")
                             {
                                 curCountry = CountryType.Korea;
+                            }
+                            else
+                            {
+                                curCountry = CountryType.NothingSelected;
                             }
                             SetCountryTarget(curCountry);
                             countryFindRoutine = null;

@@ -22,6 +22,8 @@ public class GPSUIControl : UIControl
 
 	public GameObject arPlaneFindPanel;
 
+	Utils.voidMethod onPenAnimationStart, onPenAnimationEnd, onGPSTargetClose;
+
 	public static bool IsTutorialActive => isTutorialActive;
 
 	/// <summary>
@@ -52,6 +54,14 @@ public class GPSUIControl : UIControl
 		// Subscribed in Awake so handlers exist before any Start raises tutorial or capture
 		// events.
 		AddMethodsToUtilDelegate();
+	}
+
+	void OnDestroy()
+	{
+		DeleteMethodsFromUtilsDelegate();
+		Utils.OnPenAnimationStart -= onPenAnimationStart;
+		Utils.OnPenAnimationEnd -= onPenAnimationEnd;
+		Utils.OnGPSTargetCloseEvent -= onGPSTargetClose;
 	}
 
 	void Start() 
@@ -151,7 +161,7 @@ public class GPSUIControl : UIControl
 		Utils.OnTutorialActive += OnTutorialActiveMethod;
 		Utils.OnTutorialDeactive += OnTutorialDeactiveMethod;
 
-		Utils.OnPenAnimationStart += () => 
+		Utils.OnPenAnimationStart += onPenAnimationStart = () => 
 		{
 			// The pen handlers stop acting once the close event has fired.
 			if(Utils.isGPSTargetCloseEventCalled) return;
@@ -162,7 +172,7 @@ public class GPSUIControl : UIControl
 			if(promotionLogo) promotionLogo.SetActive(false);
 		};
 
-		Utils.OnPenAnimationEnd += () => 
+		Utils.OnPenAnimationEnd += onPenAnimationEnd = () => 
 		{
 			if(Utils.isGPSTargetCloseEventCalled) return;
 			if(penAnimationPanel) penAnimationPanel.SetActive(false);
@@ -172,8 +182,8 @@ public class GPSUIControl : UIControl
 		};
 
 		// Stops recording, resets the first-open flag and detaches the GPS-only handlers; the pen
-		// and close lambdas stay subscribed.
-		Utils.OnGPSTargetCloseEvent += () =>
+		// and close lambdas stay subscribed until OnDestroy.
+		Utils.OnGPSTargetCloseEvent += onGPSTargetClose = () =>
 		{
 			Utils.OnStopRecord();
 			Utils.SetAppIsFirstOpen();

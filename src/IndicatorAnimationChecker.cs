@@ -16,7 +16,7 @@ public class IndicatorAnimationChecker : StateMachineBehaviour
 			receiver.IsAppearAnimationStart(true);
 			// The end flag is reset when normalizedTime is near 0, so a replayed appear animation
 			// is seen as not finished.
-			if(stateInfo.length <= stateInfo.normalizedTime) receiver.IsAppearAnimationEnd(true);
+			if(1f <= stateInfo.normalizedTime) receiver.IsAppearAnimationEnd(true);
 			else if(stateInfo.normalizedTime <= 0.05d) receiver.IsAppearAnimationEnd(false);
 		}
 		else if(stateInfo.IsName(receiver.disappearAnimationName)) 

@@ -20,7 +20,7 @@ public class JsonParser : MonoBehaviour
     public void GetGeolocationData(double latitude, double longitutde)
     {
         //country를 통해 영어로 반환
-        string path = "https://maps.googleapis.com/maps/api/geocode/json?latlng="+latitude+","+longitutde+"&language=en&key=%20YOUR_GOOGLE_API_KEY";
+        string path = "https://maps.googleapis.com/maps/api/geocode/json?latlng="+latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)+","+longitutde.ToString(System.Globalization.CultureInfo.InvariantCulture)+"&language=en&key=%20YOUR_GOOGLE_API_KEY";
 
         StartCoroutine(GetText(path));
     }

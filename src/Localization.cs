@@ -66,8 +66,8 @@ public class Localization : MonoBehaviour
 
 	void OnApplicationQuit()
 	{
-		instance = null;
 		Object.Destroy(instance);
+		instance = null;
 	}
 
 	/// <summary>
@@ -277,8 +277,8 @@ public class Localization : MonoBehaviour
 	public int GetFontSize(string key)
 	{
 		int size = 60;
-		// An unknown key returns 0, not 60, because TryGetValue overwrites size with default.
-		fontSizes.TryGetValue(key, out size);
+		// An unknown key keeps 60.
+		if (fontSizes.TryGetValue(key, out int found)) size = found;
 		return size;
 	}
 

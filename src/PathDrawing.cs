@@ -56,11 +56,10 @@ public class PathDrawing : MonoBehaviour
 		lineRenderer.positionCount = 0;
 
 		float delta = 0f;
-		// The loop stops after maxUpdateTime; delta only adds one frame's time per sample, not the
-		// full wait.
+		// The loop stops after maxUpdateTime; delta adds the wait between samples.
 		while(delta <= maxUpdateTime) 
 		{
-			delta += Time.deltaTime;
+			delta += updateTerm;
 
 			// Grows the buffer by 50 spare slots whenever the line fills it, so the copy below
 			// never overruns.

@@ -30,22 +30,23 @@ public class PenAnimationControl : MonoBehaviour
 	public string AnimationAllowedPrefKey { get { return animationAllowedPrefKey;  } }
 
 	public GPSIndicatorControl receiver;
+	Utils.voidMethod onPenAnimationStart, onPenAnimationEnd, onPenAnimationExit;
 
 	void Awake() 
 	{
-		// The handlers added below are never removed, so they outlive this object.
+		// The handlers added below are removed in OnDestroy.
 		if(this == null || gameObject == null) return;
-		Utils.OnPenAnimationStart += () => 
+		Utils.OnPenAnimationStart += onPenAnimationStart = () => 
 		{
 			SetAnimationActive(true);
 		};
 
-		Utils.OnPenAnimationEnd += () => 
+		Utils.OnPenAnimationEnd += onPenAnimationEnd = () => 
 		{
 			topPivot.SetActive(false);
 		};
 
-		Utils.OnPenAnimationExit += ()=>
+		Utils.OnPenAnimationExit += onPenAnimationExit = ()=>
 		{
 			Utils.SetPlayerPrefs(animationAllowedPrefKey, -1);
 		};
@@ -94,6 +95,13 @@ public class PenAnimationControl : MonoBehaviour
 		Utils.OnPenAnimationStart();
 	}
 
+	void OnDestroy()
+	{
+		Utils.OnPenAnimationStart -= onPenAnimationStart;
+		Utils.OnPenAnimationEnd -= onPenAnimationEnd;
+		Utils.OnPenAnimationExit -= onPenAnimationExit;
+	}
+
 	void OnDisable()
 	{
 		if(Utils.isGPSTargetCloseEventCalled) return;
@@ -140,7 +148,7 @@ public class PenAnimationControl : MonoBehaviour
 
 	System.Collections.IEnumerator DoFlashImage(float duration)
 	{
-		float delta = endAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+		float delta = 0f;
 		float endTime = delta + duration;
 		Color curColor = flashColor;
 		flashImage.color = flashColor;
@@ -148,7 +156,7 @@ public class PenAnimationControl : MonoBehaviour
 
 		while(delta <= endTime)
 		{
-			// Fades from 1 toward 0, starting from endAnimator's normalizedTime.
+			// Fades from 1 to 0 over duration.
 			curColor.a = Mathf.Lerp(1f, 0f, delta / endTime);
 			flashImage.color = curColor;
 			delta += Time.deltaTime;

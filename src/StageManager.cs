@@ -198,7 +198,7 @@ public class StageManager : MonoBehaviour
 
 	void SetUtilMethods()
     {
-		// Subscribed again each time Awake runs, including on a duplicate that is destroyed later.
+		// Subscribed once, by the instance that is kept; a duplicate returns from Awake before this.
 		Utils.OnGPSTargetCloseEvent += () =>
 		{
 			//GPS에서 AR 씬으로 갓을 때만 호출해잇자.
@@ -252,6 +252,7 @@ public class StageManager : MonoBehaviour
 			{
 				// Destroys only this component; the duplicate GameObject stays.
 				DestroyImmediate(this);
+				return;
 			}
 		}
 		

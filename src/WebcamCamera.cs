@@ -12,11 +12,12 @@ public class WebcamCamera : MonoBehaviour
 	/// Requests a camera resolution of 80% of the screen: 1080x1920 gives 864x1536.
 	/// </summary>
 	float scale = 0.8f;
+	Utils.voidMethod releaseCamera;
 
 	private void Awake()
 	{
-		// Releases the camera when the AR stage takes over.
-		Utils.OnGPSTargetCloseEvent += () => 
+		// Releases the camera when the AR stage takes over, or when this object is destroyed.
+		Utils.OnGPSTargetCloseEvent += releaseCamera = () => 
 		{
 			if(cam) 
 			{
@@ -25,6 +26,12 @@ public class WebcamCamera : MonoBehaviour
 			}
 		};
 		
+	}
+
+	void OnDestroy()
+	{
+		Utils.OnGPSTargetCloseEvent -= releaseCamera;
+		releaseCamera();
 	}
 
 	void Start () 
@@ -38,14 +45,15 @@ public class WebcamCamera : MonoBehaviour
                 break;
 			}
 		}
-		// If no rear camera exists, cam stays null here.
+		// If no rear camera exists, cam stays null and no background is shown.
+		if(!cam) return;
 		cam.Play();
 		background.texture = cam;
 	}
 
 	private void Update() 
 	{
-		if(Utils.isGPSTargetCloseEventCalled) return;
+		if(Utils.isGPSTargetCloseEventCalled || !cam) return;
 		float ratio = (float)cam.width / (float)cam.height;
 		fit.aspectRatio = ratio;
 

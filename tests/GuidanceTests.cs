@@ -61,7 +61,7 @@ public class GuidanceTests
     }
 
     [Fact]
-    public void NoCountryClosesTheGuidanceAndAnotherCountryAsksAgain()
+    public void NoCountryClosesTheGuidanceAndAnotherCountryStopsIt()
     {
         string sea = PlayerRun.Run(Go("45 -30") + "show\n");
         Assert.Contains("OnGPSTargetCloseEvent!", sea);
@@ -69,9 +69,18 @@ public class GuidanceTests
         Assert.Contains("== scene ARDrawing ==", sea);
 
         string italy = PlayerRun.Run("locale en US\nnetwork on\nlocation on\ngps 41.9 12.5\n" + PlayerRun.AllowAll + "wait 4\nshow\n");
-        Assert.True(Regex.Matches(italy, "GetCountry start").Count > 3);
+        // Italy has no landmark: one lookup, then tracking stops.
+        Assert.Single(Regex.Matches(italy, "GetCountry start"));
         Assert.DoesNotContain("GPS Target Selected", italy);
         Assert.DoesNotContain("OnGPSTargetCloseEvent", italy);
+    }
+
+    [Fact]
+    public void LocationSwitchedOffWhileStartingWaitsForTheFix()
+    {
+        // Off while the location service starts: it waits for the switch, not guiding from a position of 0, 0.
+        string[] s = Shows(PlayerRun.Run(Go().Replace("wait 6\n", "wait 0.3\nlocation off\nwait 2\nlocation on\nwait 6\n") + Close + "show\n"));
+        Assert.Contains("DistanceText: text \"837m\"", s[^1]);
     }
 
     [Fact]
