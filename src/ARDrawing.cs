@@ -289,9 +289,12 @@ public class ARDrawing : MonoBehaviour
 		drawTime = 0;
 
 		// Removes from the front until one entry is left: the most recently added material, which
-		// becomes current.
+		// becomes current. The removed copies are destroyed; the base material is the scene's.
 		for (int i = materialList.Count, j = 0; j < i - 1; j++)
+		{
+			if (materialList[0] != strokeMaterialBase) Destroy(materialList[0]);
 			materialList.RemoveAt(0);
+		}
 		curMaterial = materialList[0];
 	}
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
+using GoogleARCore;
 
 /// <summary>
 /// Switches UI panels, the logo and the flash in response to Utils events for capture, recording,
@@ -19,6 +20,9 @@ public class ArUIControl : UIControl
 
     private bool isTutorialOn = false;
 
+    Utils.voidMethod onStartScreenCapture, onEndScreenCapture, onGPSTargetClose, onSessionLostTracking, onSessionIsTracking,
+        onStartRecord, onStopRecord, onTutorialActive, onTutorialDeactive;
+
     #region Awake&Start
 
     void Awake()
@@ -26,6 +30,20 @@ public class ArUIControl : UIControl
         AddMethodsToUtilDelegate();
         ScreenshotManager.OnScreenshotTaken += ScreenshotTaken;
 	}
+
+    void OnDestroy()
+    {
+        Utils.OnStartScreenCapture -= onStartScreenCapture;
+        Utils.OnEndScreenCapture -= onEndScreenCapture;
+        Utils.OnGPSTargetCloseEvent -= onGPSTargetClose;
+        Utils.OnSessionLostTracking -= onSessionLostTracking;
+        Utils.OnSessionIsTracking -= onSessionIsTracking;
+        Utils.OnStartRecord -= onStartRecord;
+        Utils.OnStopRecord -= onStopRecord;
+        Utils.OnTutorialActive -= onTutorialActive;
+        Utils.OnTutorialDeactive -= onTutorialDeactive;
+        ScreenshotManager.OnScreenshotTaken -= ScreenshotTaken;
+    }
     #endregion
     #region Init Methods
 
@@ -41,7 +59,7 @@ public class ArUIControl : UIControl
     {
         // During screen capture the GUI is made invisible by alpha and the logo is shown, so only
         // the AR view and the logo are captured.
-        Utils.OnStartScreenCapture += () =>
+        Utils.OnStartScreenCapture += onStartScreenCapture = () =>
         {
             DoFlashEffect();
 
@@ -52,7 +70,7 @@ public class ArUIControl : UIControl
             }
             SetPromotionLogoTransform();
         };
-        Utils.OnEndScreenCapture += () =>
+        Utils.OnEndScreenCapture += onEndScreenCapture = () =>
         {
             SetGUIAlpha(1);
             if (promotionLogo)
@@ -60,21 +78,21 @@ public class ArUIControl : UIControl
                 promotionLogo.SetActive(false);
             }
         };
-        Utils.OnGPSTargetCloseEvent += () =>
+        Utils.OnGPSTargetCloseEvent += onGPSTargetClose = () =>
         {
             SetARDrawingGUIActive(true);
         };
-        Utils.OnSessionLostTracking += () =>
+        Utils.OnSessionLostTracking += onSessionLostTracking = () =>
         {
             SetPlaneFindNotifierActive(true);
         };
-        Utils.OnSessionIsTracking += () =>
+        Utils.OnSessionIsTracking += onSessionIsTracking = () =>
         {
             SetPlaneFindNotifierActive(false);
             // Stops any flash still showing when tracking resumes.
-            flashImage.enabled = false;
+            if (flashImage) flashImage.enabled = false;
         };
-        Utils.OnStartRecord += () =>
+        Utils.OnStartRecord += onStartRecord = () =>
         {
             if (tutorialButton)
             {
@@ -95,7 +113,7 @@ public class ArUIControl : UIControl
 
             SetPromotionLogoTransform();
         };
-        Utils.OnStopRecord += () =>
+        Utils.OnStopRecord += onStopRecord = () =>
         {
             if (tutorialButton)
             {
@@ -114,7 +132,7 @@ public class ArUIControl : UIControl
                 promotionLogo.SetActive(false);
             }
         };
-        Utils.OnTutorialActive += () =>
+        Utils.OnTutorialActive += onTutorialActive = () =>
         {
             isTutorialOn = true;
             SetARDrawingGUIActive(false);
@@ -145,12 +163,17 @@ public class ArUIControl : UIControl
                 promotionLogo.SetActive(false);
             }
         };
-        Utils.OnTutorialDeactive += () =>
+        Utils.OnTutorialDeactive += onTutorialDeactive = () =>
         {
             isTutorialOn = false;
             if (drawingPanel)
             {
                 drawingPanel.SetActive(true);
+            }
+            // Shows the notifier again if tracking was lost while the tutorial hid it.
+            if (searchPlaneNotifier)
+            {
+                SetPlaneFindNotifierActive(Session.Status != SessionStatus.Tracking);
             }
             if (recordPanel)
             {

@@ -38,7 +38,7 @@ public class CaptureManager : MonoBehaviour
 			captureRoutine = null;
 		}
 			
-		if (instance) instance = null;
+		if (instance == this) instance = null;
 	}
 
 	/// <summary>

@@ -185,11 +185,11 @@ public class ColorButtonControl : MonoBehaviour
 
             if (isShow)
             {
-                curPos.y = Mathf.Clamp(curPos.y, startY, startY + moveDistance);
+                curPos.y = Mathf.Clamp(curPos.y, startY + moveDistance, startY);
             }
             else
             {
-                curPos.y = Mathf.Clamp(curPos.y, startY - moveDistance, startY);
+                curPos.y = Mathf.Clamp(curPos.y, startY, startY + moveDistance);
             }
 
             targetTransform.anchoredPosition = curPos;

@@ -90,7 +90,7 @@ public class RecordSeekBar : MonoBehaviour
         stopwatch.Reset();
         stopwatch.Start();
         TimeSpan timeSpan = stopwatch.Elapsed;
-        recordMaxTimeText.text = string.Format("{0:00}:{1:00}", (int)maxSec, (maxSec - (int)maxSec));
+        recordMaxTimeText.text = string.Format("{0:00}:{1:00}", (int)maxSec, (int)((maxSec - (int)maxSec) * 100));
       
         while (stopwatch.ElapsedMilliseconds < miliSec)
         {
@@ -107,7 +107,7 @@ public class RecordSeekBar : MonoBehaviour
 
         stopwatch.Stop();
         seekbar.localScale = Vector3.one;
-        recordTimeText.text = string.Format("{0:00}:00", maxSec);
+        recordTimeText.text = recordMaxTimeText.text;
         // Cleared first so SetActiveRecordGUI doesn't stop this same coroutine or the stopwatch
         // again.
         seekbarRoutine = null;

@@ -16,22 +16,29 @@ public class TutorialManager : MonoBehaviour
 	int curIdx; //튜토리얼을 보여주는 인덱스
 
 	bool isTutorialShouldActive;
+	Utils.voidMethod onTutorialStepEnd, onSessionIsTracking;
 
 	void Awake()
 	{
-		// This subscribes to a static event and is never unsubscribed.
-		Utils.OnTutorialStepEnd += () => // 튜토리얼 한 단계가 끝나면 다음 단계로 넘어 간다.
+		// These subscribe to static events and are unsubscribed in OnDestroy.
+		Utils.OnTutorialStepEnd += onTutorialStepEnd = () => // 튜토리얼 한 단계가 끝나면 다음 단계로 넘어 간다.
 		{
 			MoveToNextStep();
 		};
 
-		Utils.OnSessionIsTracking += () =>
+		Utils.OnSessionIsTracking += onSessionIsTracking = () =>
         {
             // Decided only once the AR session reports tracking, then cleared, so the tutorial
             // runs on the first launch only.
             isTutorialShouldActive = Utils.GetAppIsFirstOpen(); //앱을 처음 실행한 경우에만 튜토리얼을 보여준다.
             Utils.SetAppIsNotFirstOpen();
         };
+	}
+
+	void OnDestroy()
+	{
+		Utils.OnTutorialStepEnd -= onTutorialStepEnd;
+		Utils.OnSessionIsTracking -= onSessionIsTracking;
 	}
 
 	void Start()

@@ -135,7 +135,7 @@ public class VideoManager : MonoBehaviour {
         if (audioSource.clip == null)
         {
             audioSource.clip = Microphone.Start(null, true, 60, 48000);  // Starts recording
-            while (Microphone.GetPosition(null) <= 0) { }   // Wait until the microphone has started
+            while (Microphone.IsRecording(null) && Microphone.GetPosition(null) <= 0) { }   // Wait until the microphone has started, unless it failed to start
         }
         // Starts playback at the microphone's current write position, so the recording follows
         // live input.
@@ -178,6 +178,7 @@ public class VideoManager : MonoBehaviour {
         stopwatch.Stop();
         // Blocks new starts and stops until SetEncodeFalse runs one second later.
         isEncode = true;
+        isRecording = false;
         Utils.OnStopRecord();
         Invoke("SetEncodeFalse", 1);
         
@@ -214,12 +215,12 @@ public class VideoManager : MonoBehaviour {
             string directoryPath = Path.GetDirectoryName(mPath);
             Directory.CreateDirectory(directoryPath);
         }
-        // Copies the bytes to the new path and removes the file Replay wrote. After that,
+        // Copies the bytes to the new path, then removes the file Replay wrote. After that,
         // lastSaveVideoPath points at the gallery copy.
         byte[] getVideo = File.ReadAllBytes(lastSaveVideoPath);
-        File.Delete(lastSaveVideoPath);
 
         File.WriteAllBytes(mPath, getVideo);
+        File.Delete(lastSaveVideoPath);
         lastSaveVideoPath = mPath;
         Debug.Log("lastSaveVideoPath : " + lastSaveVideoPath);
 
