@@ -62,7 +62,7 @@ public class GPSManager : MonoBehaviour
         // this object.
         Utils.OnGPSTargetCloseEvent += delegate
         {
-            Utils.SetPlayerPrefs("WasClosed", 1);
+            Utils.SetPlayerPrefs(Utils.wasDistanceClosedPrefsKey, 1);
             Debug.Log("OnGPSTargetCloseEvent!");
             StopAllGPSRoutines();
             Destroy(this);
@@ -91,7 +91,7 @@ public class GPSManager : MonoBehaviour
         if(isGPSTargetSelected == false) return;
         // Reached only once a target is selected, so GetDistance does not return its -1 sentinel
         // here.
-        if(GetDistance() <= 30)
+        if(GetDistance() <= Utils.criteriaDistance)
         {
             // The shared flag makes the close event fire at most once, even though both this and
             // GetCountry can raise it.
@@ -140,7 +140,7 @@ public class GPSManager : MonoBehaviour
 
         double distance = Distance(latitude, longitude, curShowcaseTarget.targetLatitude, curShowcaseTarget.targetLongitude);
 
-        return (distance <= 30) ? true : false;    
+        return (distance <= Utils.criteriaDistance) ? true : false;    
     }
 
     public float GetAngle()

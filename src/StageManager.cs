@@ -270,7 +270,7 @@ public class StageManager : MonoBehaviour
     void Start()
 	{
 		//첫접속시.
-		int wasClosed = Utils.GetPlayerPrefsInt("WasClosed");
+		int wasClosed = Utils.GetPlayerPrefsInt(Utils.wasDistanceClosedPrefsKey);
 
 		Debug.Log("wasClosed? " + wasClosed);
 		// WasClosed 0 means first launch. Later launches wait for the pre-checks and then go on to
@@ -284,7 +284,7 @@ public class StageManager : MonoBehaviour
 			//플래그 바꾸기
 			wasClosed = 1;
 			StartCoroutine(WaitUntilPreCheckEnd());
-			Utils.SetPlayerPrefs("WasClosed", wasClosed);
+			Utils.SetPlayerPrefs(Utils.wasDistanceClosedPrefsKey, wasClosed);
 		}
 
 		//슬립모드 비활성화.
