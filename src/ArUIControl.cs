@@ -219,7 +219,7 @@ public class ArUIControl : UIControl
 
         // The language enum value indexes searchPanelImages, so it needs one entry per language in
         // enum order, each with at least one image.
-        int index = (int)LocalizingManager.CurLanguage;
+        int index = LocalizingManager.CurLanguage;
         searchPlaneNotifier.Initiate(searchPanelImages[index].images[0]);
         searchPlaneNotifier.SetPlaneFindPanelActive(val);
     }

@@ -232,8 +232,6 @@ public class GPSIndicatorControl : MonoBehaviour
     /// </summary>
     private void SmoothIndicatorAngle(float zAngle)
     {
-        float lastAngle = indicatorImagePivot.rotation.z;
-
         indicatorImagePivot.rotation = Quaternion.Lerp(indicatorImagePivot.rotation, Quaternion.Euler(0, 0, zAngle), Time.deltaTime * smoothTime);
     }
 

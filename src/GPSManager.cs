@@ -441,12 +441,10 @@ public class GPSManager : MonoBehaviour
 
                     for(int k=0; k < lengthInTypes; k++)
                     {
-                        var temp = jsonData["results"][i]["address_components"][j]["types"][k];
-                        string typeString = temp.ToString();
+                        string typeString = jsonData["results"][i]["address_components"][j]["types"][k].ToString();
                         if(typeString.Contains("country"))
                         {
-                            var temp2 = jsonData["results"][i]["address_components"][j]["short_name"];
-                            short_name = temp2.ToString();
+                            short_name = jsonData["results"][i]["address_components"][j]["short_name"].ToString();
 
                             countryFindRoutine = null;
 

@@ -48,7 +48,6 @@ public class JsonParser : MonoBehaviour
                     int ctTypesComp = itemData["results"][i]["address_components"][j]["types"].Count;
                     for (int k = 0; k < ctTypesComp; k++)
                     {
-                        var data = itemData["results"][i]["address_components"][j];
                         string dataContent = itemData["results"][i]["address_components"][j]["types"][k].ToString();
                         if(dataContent.Contains("country"))
                         {

@@ -100,8 +100,8 @@ public class VideoManager : MonoBehaviour {
         float frameScale = 1.0f;
 
         // Full screen size at scale 1.0, e.g. 1080x1920, captured at 30 fps.
-        frameWidth = (int)((float)Screen.width * frameScale);
-        frameHeight = (int)((float)Screen.height * frameScale);
+        frameWidth = (int)(Screen.width * frameScale);
+        frameHeight = (int)(Screen.height * frameScale);
         Configuration configuration = new Configuration(frameWidth, frameHeight, 30);
         Debug.Log("1");
         if (recordMicrophoneAudio)

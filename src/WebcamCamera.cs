@@ -54,7 +54,7 @@ public class WebcamCamera : MonoBehaviour
 	private void Update() 
 	{
 		if(Utils.isGPSTargetCloseEventCalled || !cam) return;
-		float ratio = (float)cam.width / (float)cam.height;
+		float ratio = (float)cam.width / cam.height;
 		fit.aspectRatio = ratio;
 
 		// Flips vertically when the feed is mirrored, and rotates against videoRotationAngle to
