@@ -258,8 +258,8 @@ public class ARDrawing : MonoBehaviour
 		if (currentLineRender.positionCount > 3)
 		{
 			int last = currentLineRender.positionCount - 1;
-			int twice = currentLineRender.positionCount - 2;
-			Vector3 a = pointbuffer[last] - pointbuffer[twice];
+			int secondLast = currentLineRender.positionCount - 2;
+			Vector3 a = pointbuffer[last] - pointbuffer[secondLast];
 			Vector3 b = lastPoint - pointbuffer[last];
 			float angle = Vector3.Angle(a, b);
 			if (angle < 6)

@@ -231,10 +231,10 @@ public class ArUIControl : UIControl
         if (!promotionLogo)
             return;
 
-        SpriteRenderer temp = promotionLogo.GetComponent<SpriteRenderer>();
+        SpriteRenderer logoRenderer = promotionLogo.GetComponent<SpriteRenderer>();
         // bound size of image
-        float imageSizeY = temp.sprite.bounds.size.y;
-        float imageSizeX = temp.sprite.bounds.size.x;
+        float imageSizeY = logoRenderer.sprite.bounds.size.y;
+        float imageSizeX = logoRenderer.sprite.bounds.size.x;
 
         float planeDepth = Camera.main.nearClipPlane + cameraOffset;
 

@@ -15,7 +15,7 @@ public class GPSIndicatorControl : MonoBehaviour
     public Camera gyroCamera;
     public Camera indicatorDrawCamera;
 
-    private double distacne = 0.0f;
+    private double distance = 0.0f;
 
     [Header("Indicator")]
     public RectTransform canvasRect;
@@ -190,9 +190,9 @@ public class GPSIndicatorControl : MonoBehaviour
         }
         #endregion
         
-        distacne = gpsManager.GetDistance();
+        distance = gpsManager.GetDistance();
 
-        SetGPSDistance(distacne);
+        SetGPSDistance(distance);
 
         // Adds the device's north angle to the GPS bearing to give the target direction relative
         // to the screen.

@@ -17,10 +17,10 @@ public class JsonParser : MonoBehaviour
         GetGeolocationData(lat1, long1);
     }
 
-    public void GetGeolocationData(double latitude, double longitutde)
+    public void GetGeolocationData(double latitude, double longitude)
     {
         //country를 통해 영어로 반환
-        string path = "https://maps.googleapis.com/maps/api/geocode/json?latlng="+latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)+","+longitutde.ToString(System.Globalization.CultureInfo.InvariantCulture)+"&language=en&key=%20YOUR_GOOGLE_API_KEY";
+        string path = "https://maps.googleapis.com/maps/api/geocode/json?latlng="+latitude.ToString(System.Globalization.CultureInfo.InvariantCulture)+","+longitude.ToString(System.Globalization.CultureInfo.InvariantCulture)+"&language=en&key=%20YOUR_GOOGLE_API_KEY";
 
         StartCoroutine(GetText(path));
     }
@@ -52,8 +52,8 @@ public class JsonParser : MonoBehaviour
                         if(dataContent.Contains("country"))
                         {
                             // The short name is the country code; it is only logged.
-                            string locality = itemData["results"][i]["address_components"][j]["short_name"].ToString();
-                            Debug.Log(locality);
+                            string countryCode = itemData["results"][i]["address_components"][j]["short_name"].ToString();
+                            Debug.Log(countryCode);
                             yield break;
                         }
                     }

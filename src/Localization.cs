@@ -333,14 +333,14 @@ public class Localization : MonoBehaviour
 			string newScene = string.Empty;
 
 
-			foreach (Locale eneme in locales)
+			foreach (Locale elem in locales)
 			{
 
 				// Choosing a language reloads the table and restarts the active scene so every
 				// LocalizeText reads it again.
-				if (GUILayout.Button("<size=30>" + eneme.language + "</size>"))
+				if (GUILayout.Button("<size=30>" + elem.language + "</size>"))
 				{
-					PlayerPrefs.SetString(DefaultLanguage, eneme.language);
+					PlayerPrefs.SetString(DefaultLanguage, elem.language);
 					GetLanguageContents();
 					
 					newScene = SceneManager.GetActiveScene().name;

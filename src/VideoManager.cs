@@ -217,9 +217,9 @@ public class VideoManager : MonoBehaviour {
         }
         // Copies the bytes to the new path, then removes the file Replay wrote. After that,
         // lastSaveVideoPath points at the gallery copy.
-        byte[] getVideo = File.ReadAllBytes(lastSaveVideoPath);
+        byte[] videoBytes = File.ReadAllBytes(lastSaveVideoPath);
 
-        File.WriteAllBytes(mPath, getVideo);
+        File.WriteAllBytes(mPath, videoBytes);
         File.Delete(lastSaveVideoPath);
         lastSaveVideoPath = mPath;
         Debug.Log("lastSaveVideoPath : " + lastSaveVideoPath);
