@@ -26,7 +26,7 @@ public class Loader : MonoBehaviour
 
     private void Update()
     {
-		// 1. 앱 권한 체크
+		// 앱 권한 체크
 		if (Session.Status == SessionStatus.ErrorPermissionNotGranted)
 		{
 			// ARCore permission refusal closes the app.

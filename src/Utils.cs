@@ -73,19 +73,19 @@ public class Utils
     }
 
 
-    // 3: gps close | task appear
+    // gps close | task appear
     public static voidMethod OnGPSAllCloseEvent = () => { };
 
-    // 4: ar light
+    // ar light
     public static voidMethod OnSessionLostTracking = () => { };
     public static voidMethod OnSessionIsTracking = () => { };
 
-    // 5: tutorial related
+    // tutorial related
     public static voidMethod OnTutorialActive = () => { };
     public static voidMethod OnTutorialDeactive = () => { };
     public static voidMethod OnTutorialStepEnd = () => { };
 
-    // 6: pen animation start - ar+ | - ar-
+    // pen animation start - ar+ | - ar-
     public static voidMethod OnPenAnimationEnd = () => { };
 
     public static voidMethod OnPenAnimationStart = () => { };
